@@ -45,7 +45,71 @@ namespace SlscExample
             Console.WriteLine($"schema: {schema.NamespaceName} version {schema.Version} (oldest compatible {schema.OldestCompatibleVersion}), feature set '{schema.FeatureSetName}'");
             Console.WriteLine($"kinds: {string.Join(", ", host.Container.GetExportedValues<Kind>().Select(k => KindName.Of(k.GetType())))}");
             Console.WriteLine($"symbols: {string.Join(", ", host.Container.GetExportedValues<SymbolsExport>().SelectMany(s => s.Symbols))}");
+
+            PrintCatalog(host);
             return 0;
         }
+
+        private static void PrintCatalog(PluginHost host)
+        {
+            var palette = host.Palette;
+            var slots = host.Catalog.Items.Keys
+                .SelectMany(name => host.Catalog.Build(name).Descendants().Where(p => p.SlotIndex != null).Select(slot => (Chassis: name, Slot: slot)))
+                .ToList();
+            foreach (var name in host.Catalog.Items.Keys.OrderBy(n => n.LocalName))
+            {
+                Console.WriteLine();
+                var root = host.Catalog.Build(name);
+                PrintTree(root, "");
+                var identifier = host.IdentifierMap.GetHardwareIdentifier(name);
+                if (identifier != null)
+                {
+                    host.IdentifierMap.TryGetCatalogItemName(identifier, out var mapped);
+                    Console.WriteLine($"  identifier: bus {identifier.BusType}, vendor 0x{identifier.VendorNumber:X}, model 0x{identifier.ModelNumber:X} -> {mapped?.LocalName}");
+                }
+
+                var entry = palette.Entries.Values.FirstOrDefault(e => e.Items.Contains(host.Catalog.Items[name].GetType()));
+                if (entry != null)
+                {
+                    Console.WriteLine($"  palette: '{entry.Name}' in {entry.Category.Name}, weight {entry.Weight}, context help {entry.ContextHelp.Topic} ({entry.ContextHelp.HelpType}), icon {Path.GetFileName(entry.DiagramIcons.SearchIconPath)}");
+                }
+
+                if (root.Kind == SlscModuleKind.Name)
+                {
+                    var fits = slots.Where(s => s.Slot.Children.Cast<Process>().Any(c => host.Catalog.Fits(name, c)));
+                    Console.WriteLine($"  fits: {string.Join(", ", fits.GroupBy(s => s.Chassis.LocalName, s => s.Slot.SlotIndex).Select(g => $"{g.Key} slots {string.Join(" ", g)}"))}");
+                }
+            }
+
+            var unknown = new HardwareIdentifier(null, null, 16, 0x1093, 0x9999);
+            Console.WriteLine($"identifier bus 16, vendor 0x1093, model 0x9999 maps to a catalog item: {host.IdentifierMap.TryGetCatalogItemName(unknown, out _)}");
+
+            Console.WriteLine();
+            foreach (var kind in new[] { SlscChassisKind.Name, SlscModuleKind.Name })
+            {
+                var service = host.Services.GetService<RequiredSoftwareService>(kind);
+                foreach (var platform in new[] { PlatformSupportType.Windows, PlatformSupportType.LinuxRt32, PlatformSupportType.LinuxRt64 })
+                {
+                    var packages = service.GetRequiredSoftware(platform).Select(p => $"{p.Name} >= {p.MinimumRequiredVersion} ('{p.DisplayName}', required: {p.IsRequired})");
+                    Console.WriteLine($"required drivers for {kind} on {platform}: {string.Join(", ", packages)}");
+                }
+            }
+        }
+
+        private static void PrintTree(IProcess process, string indent)
+        {
+            var node = (Process)process;
+            var values = string.Join(", ", node.Values.Select(v => $"{v.Key} = {Format(v.Value)}"));
+            Console.WriteLine($"{indent}{node.Name} ({node.Kind?.LocalName ?? "slot " + node.SlotIndex}) '{node.DisplayName}'"
+                + (node.ConnectorItem != null ? $" connector {node.ConnectorItem.LocalName}" : "")
+                + (values.Length > 0 ? $" [{values}]" : ""));
+            foreach (var child in node.Children)
+            {
+                PrintTree(child, indent + "  ");
+            }
+        }
+
+        private static string Format(object value)
+            => value is IEnumerable list && !(value is string) ? string.Join(" ", list.Cast<object>()) : $"{value}";
     }
 }

@@ -16,7 +16,7 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemDiagram
     /// </summary>
     [AddMetadataToCatalog(typeof(Set1240ModuleDisplayInfo))]
     [PartMetadata("RequiredFeatureToggle", "Slsc.SystemDesign.FeatureToggle.SlscSupport")]
-    [WithPaletteDisplayInfoMetadata(typeof(Set2090ModuleDisplayInfo), "Set1240",
+    [WithPaletteDisplayInfoMetadata(typeof(Set1240ModuleDisplayInfo), "Set1240",
  SmallIconPath = "pack://application:,,,/NationalInstruments.SystemDesigner;component/SystemDiagram/Design/Images/Diagram/PlaceholderVector_96.xml",
  PaletteIconPath = "pack://application:,,,/NationalInstruments.SystemDesigner;component/SystemDiagram/Design/Images/Diagram/PlaceholderVector_96.xml",
  ParentCategory = typeof(SlscModulePaletteCategory),

@@ -14,7 +14,7 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemModel
     [PartMetadata("RequiredFeatureToggle", SlscFeatureToggles.SlscSupport)]
     [ExportItemToCatalog(typeof(SlscGenericModuleCatalogItem))]
     [WithHardwareDetectionMetadata(HardwareDetection.Verified)]
-    [WithModuleMetadata(typeof(SlscGenericModuleCatalogItem))]
+    [WithModuleMetadata(typeof(SlscModuleConnectorCatalogItem))]
     public class SlscGenericModuleCatalogItem : ICatalogItemExport<SlscModuleKind>
     {
         private const string LocalName = "GenericSlscModuleCatalogItem";
