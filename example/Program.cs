@@ -47,8 +47,40 @@ namespace SlscExample
             Console.WriteLine($"symbols: {string.Join(", ", host.Container.GetExportedValues<SymbolsExport>().SelectMany(s => s.Symbols))}");
 
             PrintCatalog(host);
+
+            Console.WriteLine();
+            var discovery = host.Container.GetExportedValue<INetworkHardwareDiscovery>();
+            discovery.SubscribeToDiscoveryEvents();
+            PrintDiscovered(discovery);
+
+            var (address, username, password) = (args[1], args[2], args[3]);
+            AvailableHardwareInfo[] found = null;
+            IProcess[] added = null;
+            try
+            {
+                found = (await discovery.GetHardwareAtAddressAsync(address, username, password)).ToArray();
+                Console.WriteLine($"found at {address}: {string.Join(", ", found.Select(h => $"'{h.DisplayName}' serial {h.SerialNumber} at {h.NetworkConnectionAddress}, {h.RegistrationState}"))}");
+                added = (await discovery.AddHardwareToSystemAsync(SystemId, found, username, password)).ToArray();
+                Console.WriteLine($"added to {SystemId}: {string.Join(", ", added.Select(p => p.Name))}");
+                Console.WriteLine($"deployed bag: {FormatBag(host.DeploymentManager.DeployedBags[SystemId])}");
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine($"{(found == null ? "find" : "add")} failed: {exception.GetType().Name}: {exception.Message} {exception.InnerException?.Message}");
+            }
+
+            discovery.UnsubscribeFromDiscoveryEvents();
+            Console.WriteLine();
+            Console.Write("after unsubscribing, ");
+            PrintDiscovered(discovery);
             return 0;
         }
+
+        private static void PrintDiscovered(INetworkHardwareDiscovery discovery)
+            => Console.WriteLine($"discovered: {string.Join(", ", discovery.DiscoveredHardware.Select(h => $"'{h.DisplayName}' serial {h.SerialNumber} at {h.NetworkConnectionAddress}"))}");
+
+        private static string FormatBag(PropertyBag bag)
+            => string.Join(", ", bag.Properties.Select(p => $"{p.Key} = {p.Value}"));
 
         private static void PrintCatalog(PluginHost host)
         {

@@ -223,7 +223,7 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemManagement
             var selectedHardware = hardware.First();
             if (selectedHardware.RegistrationState == RegistrationState.AlreadyAdded)
             {
-                throw new DeploymentException(LocalizedStrings.DeviceAlreadyAdded);
+                throw new DeploymentException(string.Format(CultureInfo.CurrentCulture, LocalizedStrings.DeviceAlreadyAdded, selectedHardware.DisplayName));
             }
 
             var catalogEntry = GetCatalogItemNameFromHardwareInfo(selectedHardware);
