@@ -14,6 +14,7 @@ using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SystemApi;
 using NationalInstruments.SystemApi.Core;
 using NationalInstruments.SystemApi.SystemManagement;
+using NationalInstruments.SystemDiagram.Design;
 using NationalInstruments.SystemManagement;
 
 namespace SlscExample
@@ -69,11 +70,121 @@ namespace SlscExample
                 Console.WriteLine($"{(found == null ? "find" : "add")} failed: {exception.GetType().Name}: {exception.Message} {exception.InnerException?.Message}");
             }
 
+            // The System API reports a local chassis as added once it is in the system.
+            var addedResource = added == null ? null : host.LocalHardware.Resources.FirstOrDefault(
+                r => r.Bag.GetPropertyOrDefault(AttributeTag.ItemIsChassis, false) && r.Bag.GetPropertyOrDefault(AttributeTag.SerialNumber, "") == found[0].SerialNumber);
+            if (addedResource != null)
+            {
+                host.LocalHardware.Change(addedResource.ResourceId, bag => bag.SetProperty(AddedToLocalConfiguration, true, false));
+                Console.Write("after the System API reports it added, ");
+                PrintDiscovered(discovery);
+            }
+
+            var site = new DocumentEditSite();
+            foreach (var resource in host.LocalHardware.Resources.Where(r => r.Bag.HasExpert("slsc")).ToList())
+            {
+                Console.WriteLine();
+                Process content;
+                var identifier = resource.Bag.GetHardwareIdentifier();
+                if (identifier != null && host.IdentifierMap.TryGetCatalogItemName(identifier, out var item))
+                {
+                    content = host.Catalog.Build(item);
+                    content.IsDiscoveryContent = true;
+                    Console.WriteLine($"{resource.ResourceId}: {item.LocalName}");
+                }
+                else
+                {
+                    var context = new DiscoveryCreationContext(host.Catalog);
+                    foreach (var service in host.GetDiscoveryCreationServices(resource.Bag))
+                    {
+                        service.CreateContentForResource(host.LocalHardware, resource, context);
+                    }
+
+                    content = context.Created.FirstOrDefault();
+                    Console.WriteLine($"{resource.ResourceId}: no catalog item, generic content created: {(content == null ? "none" : $"{content.Name} '{content.DisplayName}'")}");
+                    if (content == null)
+                    {
+                        continue;
+                    }
+                }
+
+                ReadBack(host, content, resource.Bag);
+                Console.WriteLine($"  connection status: {host.GetStatusService(resource.Bag).GetResourceConnectionStatus(host.LocalHardware, resource)}");
+                PrintPane(host, content, site);
+            }
+
+            if (added != null)
+            {
+                Console.WriteLine();
+                var chassis = (Process)added[0];
+                Console.WriteLine($"added chassis {chassis.Name}:");
+                if (addedResource != null)
+                {
+                    ReadBack(host, chassis, addedResource.Bag);
+                }
+
+                var pane = PrintPane(host, chassis, site);
+                var commands = pane.Panes.SelectMany(p => p.Children).SelectMany(i => i.Children.Prepend(i)).Select(i => i.Command).ToList();
+                var toggle = commands.Single(c => c.LabelTitle == "Start Web Server");
+                var before = toggle.IsChecked(chassis) == true;
+                toggle.Execute(chassis, site);
+                if (toggle.IsChecked(chassis) == before)
+                {
+                    Console.WriteLine("  Start Web Server is disabled: nothing to deploy");
+                }
+                else
+                {
+                    var change = ResourceChangeDescriptor.CreateBuilder()
+                        .WithMode(ResourceChangeMode.Modify)
+                        .WithCatalogInfo(XName.Get(chassis.Name, chassis.Kind.NamespaceName), host.Catalog)
+                        .WithSymbolValueChange(SlscSymbols.EnableWebServer, before, !before)
+                        .Build();
+                    var result = await host.DeploymentManager.DeployResourceChangesAsync(SystemId, change, ResourceDependencyMode.AllowDependenciesToChange);
+                    var bag = host.DeploymentManager.DeployedBags[SystemId];
+                    Console.WriteLine($"  Start Web Server toggled to {!before}; deployed: {(result.Failed ? result.Error : $"bag EnableWebServer = {bag[EnableWebServer]}")}");
+                    ReadBack(host, chassis, bag);
+                }
+
+                commands.Single(c => c.LabelTitle == "Username and Password...").Execute(chassis, site);
+            }
+
             discovery.UnsubscribeFromDiscoveryEvents();
             Console.WriteLine();
             Console.Write("after unsubscribing, ");
             PrintDiscovered(discovery);
             return 0;
+        }
+
+        private static void ReadBack(PluginHost host, Process content, IReadOnlyPropertyBag bag)
+        {
+            host.Services.GetService<SystemApiResourceChangeService>(content.Kind).UpdateContent(host.LocalHardware, content, bag, new DiscoveryModificationContext());
+            Console.WriteLine($"  content: {string.Join(", ", content.Values.Select(v => $"{v.Key} = {Format(v.Value)}"))}");
+        }
+
+        private static CommandPresentationContext PrintPane(PluginHost host, Process content, DocumentEditSite site)
+        {
+            var pane = new CommandPresentationContext();
+            host.Services.GetService<CommandContentService>(content.Kind).CreateConfigurationPaneCommandContent(pane, content);
+            foreach (var item in pane.Panes)
+            {
+                PrintPaneItem(item, content, site, "  ");
+            }
+
+            return pane;
+        }
+
+        private static void PrintPaneItem(PresentedItem item, Process content, DocumentEditSite site, string indent)
+        {
+            var command = item.Command;
+            Console.WriteLine(command == null
+                ? $"{indent}{item.Visual}:"
+                : $"{indent}'{command.LabelTitle}' ({item.Visual}) enabled: {command.IsEnabled(content, site)}"
+                    + (command.IsChecked(content) is bool isChecked ? $", checked: {isChecked}" : "")
+                    + (command is ContentCommand { LargeImage: not null } c ? $", image of {c.LargeImage.Length} bytes" : ""));
+            foreach (var child in item.Children)
+            {
+                PrintPaneItem(child, content, site, indent + "  ");
+            }
         }
 
         private static void PrintDiscovered(INetworkHardwareDiscovery discovery)
