@@ -2,7 +2,6 @@
 // records what a command content service adds to a configuration pane.
 using System;
 using System.Collections.Generic;
-using NationalInstruments.Controls.Shell;
 using NationalInstruments.Design;
 using NationalInstruments.MetaDiagram.Design;
 using NationalInstruments.Shell;

@@ -1,5 +1,5 @@
-// Stand-in for the host program: loads the plug-in through MEF as the host does, hands it its own
-// services and the hardware, and deploys resource changes.
+// Stand-in for the host's API: the part of the host program that loads the plug-in through MEF, hands it
+// its own services and the hardware, and deploys resource changes.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

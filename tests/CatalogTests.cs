@@ -7,7 +7,6 @@ using NationalInstruments.Slsc.SystemDesign.SystemDiagram;
 using NationalInstruments.Slsc.SystemDesign.SystemModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SystemManagement;
-using NationalInstruments.SystemModel;
 using Xunit;
 
 namespace Slsc.SystemDesign.Tests

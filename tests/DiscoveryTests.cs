@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using NationalInstruments.Shell;
 using NationalInstruments.Slsc.SystemDesign.SystemModel;
 using NationalInstruments.SystemApi;
-using NationalInstruments.SystemApi.Core;
 using NationalInstruments.SystemManagement;
 using Xunit;
 
