@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using NationalInstruments.Core;
 using NationalInstruments.Design;
 using NationalInstruments.MetaDiagram.Design;
 using NationalInstruments.Shell;
@@ -102,6 +104,15 @@ namespace Slsc.SystemDesign.Tests
             Assert.False(permissions.IsEnabled(content, new DocumentEditSite { IsOperationInProgress = true }));
             permissions.Execute(content, _site);
             Assert.Equal(new Uri("http://chassis-one/web-config/users"), LaunchWebBrowserHelpers.LaunchedAddresses.Last());
+            content.SetValue(DiscoverySymbols.ConnectionIPAddress, IPAddress.IPv6Loopback.ToReadOnlyList());
+            permissions.Execute(content, _site);
+            Assert.Equal(new Uri("http://[::1]/web-config/users"), LaunchWebBrowserHelpers.LaunchedAddresses.Last());
+
+            var noAddress = host.Catalog.Build(Slsc12001ChassisCatalogItem.Name);
+            noAddress.IsDiscoveryContent = true;
+            var launched = LaunchWebBrowserHelpers.LaunchedAddresses.Count;
+            permissions.Execute(noAddress, _site);
+            Assert.Equal(launched, LaunchWebBrowserHelpers.LaunchedAddresses.Count);
         }
 
         [Fact]

@@ -54,12 +54,16 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemDiagram
             discoveryContent.TryGetValue(DiscoverySymbols.ConnectionIPAddress, out IReadOnlyList<IPAddress> addresses);
             discoveryContent.TryGetValue(DiscoverySymbols.ConnectionHostname, out string hostname);
             // Prefers the first discovered IP address and falls back to the hostname only when no
-            // address list is present or it is empty; if both are missing the URL has an empty
-            // host.
+            // address list is present or it is empty; if both are missing nothing is opened.
             var address = addresses?.FirstOrDefault()?.ToString() ?? hostname;
+            if (string.IsNullOrEmpty(address))
+            {
+                return;
+            }
+
             // The page is always opened over plain HTTP at the fixed path web-config/users on the
-            // resolved host.
-            LaunchWebBrowserHelpers.LaunchWebBrowser(new Uri($"http://{address}/web-config/users"));
+            // resolved host; an IPv6 address is put in brackets.
+            LaunchWebBrowserHelpers.LaunchWebBrowser(new UriBuilder(Uri.UriSchemeHttp, address) { Path = "web-config/users" }.Uri);
         }
 
         /// <summary>
