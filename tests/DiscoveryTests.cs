@@ -113,6 +113,14 @@ namespace Slsc.SystemDesign.Tests
             var byHostname = await discovery.GetHardwareAtAddressAsync("chassis-one", "admin", "secret");
             await discovery.AddHardwareToSystemAsync("s2", byHostname, "admin", "secret");
             Assert.Equal(("chassis-one", null), (host.DeploymentManager.DeployedBags["s2"][AttributeTag.TcpPrimaryHostname], host.DeploymentManager.DeployedBags["s2"][AttributeTag.TcpAddrIP0]));
+
+            var withoutCredentials = ResourceChangeDescriptor.CreateBuilder()
+                .WithMode(ResourceChangeMode.Create)
+                .WithCatalogInfo(Slsc12001ChassisCatalogItem.Name, host.Catalog)
+                .WithSymbolValueChange(SlscSymbols.Password, string.Empty, null)
+                .Build();
+            Assert.False((await host.DeploymentManager.DeployResourceChangesAsync("s3", withoutCredentials, ResourceDependencyMode.AllowDependenciesToChange)).Failed);
+            Assert.Equal(("", ""), (host.DeploymentManager.DeployedBags["s3"][new AttributeTag(0x21001000, PropertyType.STRING)], host.DeploymentManager.DeployedBags["s3"][new AttributeTag(0x21002000, PropertyType.STRING)]));
         }
 
         [Fact]

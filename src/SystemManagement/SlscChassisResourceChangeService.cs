@@ -59,10 +59,10 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemManagement
 
             bag.SetProperty(AttributeTag.DriverProgName0, "slsc", false);
 
-            // FirstOrDefault yields null when the symbol has no change, so a create that lacks a
-            // username or password change throws here instead of writing an empty value.
-            var username = changeDescriptor.SymbolChanges.FirstOrDefault(s => s.Symbol == SlscSymbols.Username).TargetValue.ToString();
-            var password = changeDescriptor.SymbolChanges.FirstOrDefault(s => s.Symbol == SlscSymbols.Password).TargetValue.ToString();
+            // A create that lacks a username or password change, or has a null value, writes an
+            // empty value.
+            var username = changeDescriptor.SymbolChanges.FirstOrDefault(s => s.Symbol == SlscSymbols.Username)?.TargetValue?.ToString() ?? string.Empty;
+            var password = changeDescriptor.SymbolChanges.FirstOrDefault(s => s.Symbol == SlscSymbols.Password)?.TargetValue?.ToString() ?? string.Empty;
 
             bag.SetProperty(SlscAttributeTags.Username, username, true);
             bag.SetProperty(SlscAttributeTags.Password, password, true);

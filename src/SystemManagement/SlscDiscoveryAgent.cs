@@ -67,9 +67,15 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemManagement
         internal async Task SubscribeToDiscoveryEventsAsync()
         {
             // Clearing before the refresh keeps a repeated subscribe from leaving duplicate
-            // entries.
+            // entries; a subscription that is ended or replaced during the refresh stops there.
+            var subscription = _subscription = new object();
             DiscoveredHardware.Clear();
             await _localHardwareManager.RefreshAllAsync();
+            if (subscription != _subscription)
+            {
+                return;
+            }
+
             var slscBags = LocalDiscoveredButNotAddedChassisResources.Select(CreateAvailableHardwareInfo);
             DiscoveredHardware.AddRange(slscBags);
             // Subscribing only after the initial fill means updates arriving during the refresh
@@ -110,6 +116,7 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemManagement
 
         public void UnsubscribeFromDiscoveryEvents()
         {
+            _subscription = null;
             _localHardwareManager.ResourcesUpdated -= HardwareManager_ResourcesUpdated;
             DiscoveredHardware.Clear();
         }
@@ -372,5 +379,6 @@ namespace NationalInstruments.Slsc.SystemDesign.SystemManagement
         private readonly HardwareIdentifierToCatalogItemMap _catalogItemMap;
         private readonly IReadOnlyLocalHardwareManager _localHardwareManager;
         private readonly IHardwareManagerFactory _hardwareManagerFactory;
+        private object _subscription;
     }
 }
